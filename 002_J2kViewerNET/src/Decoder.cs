@@ -99,7 +99,7 @@ namespace J2kViewer.NET
 		{
             GeoException = null;
 			options = new J2kDecoderOptions();
-			Samples.Init(args, options);
+			Samples.Init(args, options, false, false);
 
 
 			int maj, min;
@@ -214,6 +214,7 @@ namespace J2kViewer.NET
 			if (IsRunning) { throw new DecoderException("Cannot start predecoding while the previous operation is not finished", "Predecode"); }
 			IsRunning = true;
 			GeoException = null;
+			GML = string.Empty;
 
 			if (!is_imageInfo_destroyed)
 			{
@@ -228,14 +229,15 @@ namespace J2kViewer.NET
 			{
 				fixed (byte* input = input_data)
 				{
-					CheckError(Decoder_J2k.fastDecoderJ2kPredecode(ref j2k_info, input, (ulong)input_data.Length), "fastDecoderJ2kPredecode");
+					CheckError(Decoder_J2k.fastDecoderJ2kPredecode(out j2k_info, input, (ulong)input_data.Length), "fastDecoderJ2kPredecode");
 				}
 			}
+			GML = ReadGML();
 			
 
 			float work_time = 0;
 			Timer.fastGpuTimerStop(pTimer);
-			Timer.fastGpuTimerGetTime(pTimer, ref work_time);
+			Timer.fastGpuTimerGetTime(pTimer, out work_time);
 			IsRunning = false;
 			info = j2k_info;
 			return work_time;
@@ -333,7 +335,7 @@ namespace J2kViewer.NET
 				CheckError(Decoder_J2k.fastDecoderJ2kCreate(ppDecoder, ref parameters, (uint)j2k_info.width, (uint)j2k_info.height, 1, ppDstBuffer), "fastDecoderJ2kCreate");
 				pDecoder = Marshal.ReadIntPtr(ppDecoder);
 				pDstBuffer = Marshal.ReadIntPtr(ppDstBuffer);
-				CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, ref adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
+				CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
 				RequestedMemorySize += adapter_gpu_reserved_memory;
 				is_decoder_destroyed = false;
 				CheckError(Adapters.fastExportToHostChangeSrcBuffer(pAdapter, pDstBuffer), "fastExportToHostChangeSrcBuffer");
@@ -343,7 +345,7 @@ namespace J2kViewer.NET
 			else
 			{
 				bool reallocated = false;
-				CheckError(Decoder_J2k.fastDecoderJ2kReconfigure(pDecoder, ref parameters, (uint)j2k_info.width, (uint)j2k_info.height, 1, ppDstBuffer, ref reallocated), "fastDecoderJ2kReconfigure");
+				CheckError(Decoder_J2k.fastDecoderJ2kReconfigure(pDecoder, ref parameters, (uint)j2k_info.width, (uint)j2k_info.height, 1, ppDstBuffer, out reallocated), "fastDecoderJ2kReconfigure");
 				is_decoder_destroyed = false;
 
 				if (reallocated)
@@ -362,7 +364,7 @@ namespace J2kViewer.NET
 					RequestedMemorySize += adapter_gpu_reserved_memory;
 					is_adapter_destroyed = false;
 					pDstBuffer = Marshal.ReadIntPtr(ppDstBuffer);
-					CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, ref adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
+					CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
 					RequestedMemorySize += adapter_gpu_reserved_memory;
 					is_decoder_destroyed = false;
 					CheckError(Adapters.fastExportToHostChangeSrcBuffer(pAdapter, pDstBuffer), "fastExportToHostChangeSrcBuffer");
@@ -372,7 +374,7 @@ namespace J2kViewer.NET
 			}
 
 			Adapters.fastExportParameters_t export_parameters = new Adapters.fastExportParameters_t();
-			export_parameters.convert = options.ConvertToBGR ? Adapters.fastConvertType_t.FAST_BGR : Adapters.fastConvertType_t.FAST_NO_CONVERSION;
+			export_parameters.convert = options.ConvertToBGR ? Adapters.fastConvertType_t.FAST_CONVERT_BGR : Adapters.fastConvertType_t.FAST_CONVERT_NONE;
 
 			PixelFormat pixel_format = PixelFormat.Format24bppRgb;
 			switch (options.SurfaceFmt)
@@ -381,6 +383,7 @@ namespace J2kViewer.NET
 					pixel_format = PixelFormat.Format8bppIndexed;
 					break;
 				case fastSurfaceFormat_t.FAST_BGR8:
+				case fastSurfaceFormat_t.FAST_RGB8:
 					pixel_format = PixelFormat.Format24bppRgb;
 					break;
 				default:
@@ -393,7 +396,7 @@ namespace J2kViewer.NET
 				fixed (byte* input = input_data)
 				{
 					CheckError(Decoder_J2k.fastDecoderJ2kTransform(pDecoder, ref dynamic_parameters, input, (ulong)input_data.Length, fastJ2kDecodingHeredity_t.FAST_J2K_NEW_DATA,
-						 ref report), "fastDecoderJ2kTransform");
+						 out report), "fastDecoderJ2kTransform");
 				}
 			}
 
@@ -419,10 +422,34 @@ namespace J2kViewer.NET
 			}
 
 			Timer.fastGpuTimerStop(pTimer);
-			Timer.fastGpuTimerGetTime(pTimer, ref work_time);
+			Timer.fastGpuTimerGetTime(pTimer, out work_time);
 			IsRunning = false;
 			return work_time;
 		}
+		/// <summary>
+		/// GML text of the loaded file (its GMLJP2 boxes), empty when it has none
+		/// </summary>
+		public string GML { get; private set; } = string.Empty;
+
+		private string ReadGML()
+		{
+			if (j2k_info.asocBoxesCount == 0)
+			{
+				return string.Empty;
+			}
+			Marshal.StructureToPtr(j2k_info, pImageInfo, false);
+			is_imageInfo_destroyed = false;
+			string gml_filename = Path.GetTempFileName();
+			try
+			{
+				return Samples.fastSamplesWriteJ2kGML(gml_filename, pImageInfo) == 0 ? File.ReadAllText(gml_filename) : string.Empty;
+			}
+			finally
+			{
+				File.Delete(gml_filename);
+			}
+		}
+
 		public void ResetRunningState()
 		{
 			IsRunning = false;

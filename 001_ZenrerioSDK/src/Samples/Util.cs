@@ -52,6 +52,19 @@ namespace Zenrerio.SDK.Samples
             day = uint.Parse(strings[2]);
         }
 
+        public static bool Print()
+        {
+            fastLicenseInfo_t info;
+            if (Samples.DecodeError(License.fastLicenseInfo(out info)) == false)
+                return false;
+            SDKVersionPrinter();
+            for (int i = 0; i < info.guardantProductsCount; i++)
+            {
+                PrintProduct(info.guardantProducts[i]);
+            }
+            return true;
+        }
+
         public static bool SDKVersionPrinter()
         {
             fastLicenseInfo_t info;
@@ -76,7 +89,7 @@ namespace Zenrerio.SDK.Samples
         public volatile bool isCreated;
     }
 
-    public class BaseOptions
+    public partial class BaseOptions
     {
         private bool IsMustBeConverted(string fname)
         {
