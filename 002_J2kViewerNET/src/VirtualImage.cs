@@ -492,8 +492,8 @@ namespace J2kViewer.NET
                     return;
                 if (memory_limit == 0 && value > 0 || memory_limit > value)
                 {
-                    long size = TotalMemorySize - memory_limit;
-                    if (memory_limit > 0 && size > 0)
+                    long size = TotalMemorySize - value;
+                    if (value > 0 && size > 0)
                         DisposeEldestTiles(size);
                 }
                 memory_limit = value;

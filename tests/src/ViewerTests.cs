@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using J2kViewer.NET;
+using Xunit;
+using Zenrerio.SDK;
+
+namespace Tests
+{
+    public class ViewerTests
+    {
+        private static string Data(string name)
+        {
+            return NativeTests.Data(name);
+        }
+
+        [Fact]
+        public void DecoderDecodesColourAndGrayAtTheRequestedLevel()
+        {
+            using (var decoder = new J2kViewer.NET.Decoder(new string[0]))
+            {
+                fastJ2kImageInfo_t info;
+                fastDecoderJ2kReport_t report;
+                Bitmap bitmap;
+                decoder.Predecode(Data("color.jp2"), out info);
+                Assert.Equal(string.Empty, decoder.GML);
+                decoder.Transform(info.resolutionLevels, 0, 0, info.width, info.height, out bitmap, out report);
+                Assert.Equal(new Size(64, 48), bitmap.Size);
+                Assert.Equal(Color.FromArgb(28, 50, 34), bitmap.GetPixel(7, 10));
+                decoder.Transform(info.resolutionLevels - 1, 32, 0, 32, 48, out bitmap, out report);
+                Assert.Equal(new Size(16, 24), bitmap.Size);
+
+                decoder.Predecode(Data("gray.j2k"), out info);
+                decoder.Transform(info.resolutionLevels, 0, 0, info.width, info.height, out bitmap, out report);
+                Assert.Equal(PixelFormat.Format8bppIndexed, bitmap.PixelFormat);
+                Assert.Equal(Color.FromArgb(31, 31, 31), bitmap.GetPixel(7, 10));
+            }
+        }
+
+        [Fact]
+        public void DecoderReadsGmlAndGoesOnAfterErrors()
+        {
+            using (var decoder = new J2kViewer.NET.Decoder(new string[0]))
+            {
+                fastJ2kImageInfo_t info;
+                decoder.Predecode(Data("geo.jp2"), out info);
+                Assert.Contains("<gml:FeatureCollection", decoder.GML);
+
+                var e = Assert.Throws<DecoderException>(() => decoder.Predecode(Data("corrupt.jp2"), out info));
+                Assert.Equal("Invalid file format", e.Message);
+                Assert.Equal(string.Empty, decoder.GML);
+                decoder.ResetAfterError();
+                decoder.Predecode(Data("color.jp2"), out info);
+                Assert.Equal(64u, info.width);
+            }
+        }
+
+        [Fact]
+        public void DecoderStartFailsWithoutTheDevice()
+        {
+            var e = Assert.Throws<DecoderException>(() => new J2kViewer.NET.Decoder(new[] { "-d", "1" }));
+            Assert.Equal("fastSamplesGetGpuCapability", e.Operation);
+        }
+
+        [Fact]
+        public void DecoderStubDrawsALevel()
+        {
+            var stub = new DecoderStub(1024, 1024, 512, 512, 3, PixelFormat.Format24bppRgb);
+            int kx, ky;
+            Bitmap bitmap = stub.Decode(0, 0, 512, 512, 2, out kx, out ky);
+            Assert.Equal(new Size(256, 256), bitmap.Size);
+            Assert.Equal(2, kx);
+            Assert.Equal(2, ky);
+        }
+
+        [Fact]
+        public void GeopositionOfAGeoJp2()
+        {
+            Environment.SetEnvironmentVariable("PROJ_LIB", Path.GetDirectoryName(typeof(ViewerTests).Assembly.Location));
+            var geo = new GeopositionByGDAL();
+            geo.Open(Data("geo.jp2"));
+            Assert.Equal("500492, 4649146", geo.GetPositionInMeters(10, 20));
+            Assert.Equal("41.994322, 15.005943", geo.GetPositionInDecimalDegrees(10, 20));
+            Assert.Equal("41° 59′ 39.5596″ N 15° 0′ 21.3930″ E", geo.GetPositionInSexagesimalDegrees(10, 20));
+            Assert.Equal("metre", geo.GetUnits());
+            Assert.Contains("UTM zone 33N", geo.GetWKT());
+            Assert.Equal("EPSG 32633", geo.GetCoordinateSystem());
+
+            var e = Assert.Throws<GeopositionException>(() => geo.Open(Data("corrupt.jp2")));
+            Assert.StartsWith("Cannot get dataset from file", e.Message);
+        }
+
+        [Fact]
+        public void VirtualImageRequestsVisibleTilesAndKeepsItsMemoryLimit()
+        {
+            MainForm.form = new MainForm(new string[0]); // the tile worker runs while the main form lives
+            var image = new VirtualImage(1000, 800, 256, 256, 4, 1, PixelFormat.Format24bppRgb);
+            var requests = new List<TilesRequestedEventArgs>();
+            var received = new ManualResetEvent(false);
+            image.TilesRequested += (s, e) =>
+            {
+                requests.Add(e);
+                foreach (var t in e.Tiles)
+                    t.Tile.SetImage(new Bitmap(t.Tile.Width, t.Tile.Height));
+            };
+            image.RequestedTilesReceived += (s, e) => received.Set();
+            int max_x, max_y;
+            image.DrawWindow(new Bitmap(600, 300), new Size(200, 100), PointF.Empty, 0.25f, InterpolationMode.NearestNeighbor, false, out max_x, out max_y);
+            Assert.True(received.WaitOne(5000));
+            long total = image.TotalMemorySize;
+            image.MemoryLimit = total / 2;
+            Assert.InRange(image.TotalMemorySize, 1, total / 2);
+            image.Dispose();
+            MainForm.form.Dispose();
+
+            var request = requests.Single();
+            Assert.Equal(2, image.LastResolution);
+            Assert.Equal(16, request.TileCount);
+            Assert.All(request.Tiles, t => Assert.Equal(2, t.Resolution));
+            Assert.Equal(new uint[] { 0, 1000, 0, 800 }, new[] { request.MinX, request.MaxX, request.MinY, request.MaxY });
+        }
+
+        [Fact]
+        public void ImageBoxZoomsWithinItsLevels()
+        {
+            using (var form = new Form { ClientSize = new Size(200, 100) })
+            {
+                var box = new ImageBoxWithConstrainedZoom { Dock = DockStyle.Fill, VirtualMode = true };
+                form.Controls.Add(box);
+                form.Show();
+                box.VirtualSize = new Size(1000, 500);
+                var zooms = new List<int>();
+                box.ZoomChanged += (s, e) => zooms.Add(box.Zoom);
+                int levels = box.ZoomLevels.Count();
+                for (int i = 0; i < levels + 1; i++) box.ZoomIn();
+                Assert.Equal(box.ZoomLevels.Where(z => z > 100), zooms);
+                zooms.Clear();
+                for (int i = 0; i < levels + 1; i++) box.ZoomOut();
+                Assert.Equal(box.ZoomLevels.Reverse().Skip(1), zooms);
+
+                box.Zoom = 5000;
+                Assert.Equal(box.ZoomLevels.Last(), box.Zoom);
+                box.ZoomToFit();
+                Assert.InRange(box.Zoom, 1, 20);
+                Assert.True(box.GetImageViewPort().Width <= box.ClientSize.Width && 1000 * box.ZoomFactor <= box.ClientSize.Width);
+
+                box.Zoom = 200;
+                box.AutoScrollPosition = new Point(300, 100);
+                Rectangle view_port = box.GetImageViewPort();
+                RectangleF region = box.GetSourceImageRegion();
+                Assert.Equal(new PointF(150, 50), region.Location);
+                Assert.Equal(view_port.Width / 2f, region.Width);
+                Assert.Equal(new Point(155, 60), box.PointToImage(new Point(view_port.X + 10, view_port.Y + 20)));
+                Assert.True(box.IsPointInImage(new Point(view_port.X + 10, view_port.Y + 20)));
+
+                box.Zoom = 10;
+                view_port = box.GetImageViewPort();
+                Assert.Equal(new Rectangle((box.ClientSize.Width - 100) / 2, (box.ClientSize.Height - 50) / 2, 100, 50), view_port);
+                Assert.False(box.IsPointInImage(new Point(view_port.X - 1, view_port.Y)));
+                Assert.Equal(new Point(500, 250), box.PointToImage(new Point(view_port.X + 50, view_port.Y + 25)));
+            }
+        }
+
+        [Fact]
+        public void MainFormOpensAFile()
+        {
+            MainForm.first_filename = Data("color.jp2");
+            MainForm form = null;
+            var thread = new Thread(() =>
+            {
+                form = new MainForm(new string[0]);
+                Application.Run(form);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            var label = typeof(MainForm).GetField("toolStripStatusLabel1", BindingFlags.NonPublic | BindingFlags.Instance);
+            string status = null;
+            for (int i = 0; i < 300 && (status == null || !status.StartsWith("Image decoded")); i++)
+            {
+                Thread.Sleep(100);
+                if (form != null && form.IsHandleCreated)
+                    status = (string)form.Invoke(new Func<string>(() => ((ToolStripStatusLabel)label.GetValue(form)).Text));
+            }
+            form.Invoke(new Action(form.Close));
+            thread.Join(10000);
+            MainForm.first_filename = null;
+            Assert.StartsWith("Image decoded in", status);
+            Assert.Contains("size: 64x48, 3 components, bit depth 8", status);
+        }
+    }
+}
