@@ -29,18 +29,14 @@ namespace Cyotek.Windows.Forms
 
     public class ImageBoxZoomEventArgs : EventArgs
     {
-        public ImageBoxZoomEventArgs(ImageBoxZoomActions actions, ImageBoxActionSources source, int oldZoom, int newZoom)
+        public ImageBoxZoomEventArgs(ImageBoxZoomActions actions, ImageBoxActionSources source)
         {
             Actions = actions;
             Source = source;
-            OldZoom = oldZoom;
-            NewZoom = newZoom;
         }
 
         public ImageBoxZoomActions Actions { get; private set; }
         public ImageBoxActionSources Source { get; private set; }
-        public int OldZoom { get; private set; }
-        public int NewZoom { get; private set; }
     }
 
     /// <summary> Zoom levels in percent, in ascending order </summary>
@@ -139,7 +135,6 @@ namespace Cyotek.Windows.Forms
             if (value == zoom)
                 return;
             PointF centre = PointToImageF(new Point(ClientSize.Width / 2, ClientSize.Height / 2));
-            int old_zoom = zoom;
             zoom = value;
             UpdateScrollSize();
             AutoScrollPosition = new Point((int)(centre.X * ZoomFactor - ClientSize.Width / 2.0), (int)(centre.Y * ZoomFactor - ClientSize.Height / 2.0));
@@ -147,7 +142,7 @@ namespace Cyotek.Windows.Forms
             if (zoom == 100)
                 actions |= ImageBoxZoomActions.ActualSize;
             ZoomChanged?.Invoke(this, EventArgs.Empty);
-            Zoomed?.Invoke(this, new ImageBoxZoomEventArgs(actions, source, old_zoom, zoom));
+            Zoomed?.Invoke(this, new ImageBoxZoomEventArgs(actions, source));
         }
 
         private void ZoomStep(bool zoom_in, ImageBoxActionSources source)
