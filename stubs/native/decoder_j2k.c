@@ -187,8 +187,6 @@ static fastStatus_t allocate_output(decoder_t *d, const fastDecoderJ2kStaticPara
         *recreated = 1;
     }
     d->out.fmt = fmt;
-    d->out.maxWidth = maxWidth;
-    d->out.maxHeight = maxHeight;
     return FAST_OK;
 }
 

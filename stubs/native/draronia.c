@@ -95,8 +95,8 @@ EXPORT fastStatus_t fastDeviceSurfaceBufferStubCreate(int fmt, uint32_t maxWidth
     s = calloc(1, sizeof(surface_t));
     if (!s) return FAST_INSUFFICIENT_HOST_MEMORY;
     s->fmt = fmt;
-    s->maxWidth = maxWidth;
-    s->maxHeight = maxHeight;
+    (void)maxWidth;
+    (void)maxHeight;
     *slot = s;
     return FAST_OK;
 }

@@ -87,7 +87,7 @@ typedef struct {
 /* A "device" surface: host memory holding the last decoded image (curWidth x curHeight, rows of pitch bytes). */
 typedef struct {
     int32_t fmt;
-    uint32_t maxWidth, maxHeight, pitch;
+    uint32_t pitch;
     unsigned char *data;
     size_t size;
     uint32_t curWidth, curHeight;
