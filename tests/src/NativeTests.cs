@@ -27,6 +27,7 @@ namespace Tests
             Assert.Equal(fastStatus_t.FAST_OK, Samples.fvSaveImageToFile(Path.Combine(dir, "g.ppm"), gray, fastSurfaceFormat_t.FAST_I8, 8, 2, 3, 4, false));
             Assert.False(File.Exists(Path.Combine(dir, "g.ppm")));
             Assert.Equal(new byte[] { 10, 20, 30, 40, 50, 60 }, new PGM_Image(Path.Combine(dir, "g.pgm")).Data8bit);
+            Assert.Equal(fastStatus_t.FAST_IO_ERROR, Samples.fvSaveImageToFile(Path.Combine(dir, "missing", "g.pgm"), gray, fastSurfaceFormat_t.FAST_I8, 8, 2, 3, 4, false));
 
             // 2x1 RGB at 16 bits
             var rgb = new long[2];

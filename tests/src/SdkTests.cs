@@ -52,6 +52,11 @@ namespace Tests
             var pgm2 = new PGM_Image(Path.Combine(dir, "rt.pgm"));
             Assert.Equal(bits, pgm2.BitDepth);
             if (bits == 8) Assert.Equal(pgm.Data8bit, pgm2.Data8bit); else Assert.Equal(pgm.Data16bit, pgm2.Data16bit);
+            // an image over a long buffer (the path for images past 2 GB) clones too
+            var wide = new PGM_Image(3, 2, bits, new long[] { 0x0706050403020100, 0x0B0A0908 });
+            wide.Clone().WriteToPath(Path.Combine(dir, "clone.pgm"));
+            wide.WriteToPath(Path.Combine(dir, "wide.pgm"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "wide.pgm")), File.ReadAllBytes(Path.Combine(dir, "clone.pgm")));
 
             var ppm = bits == 8 ? new PPM_Image(2, 1, 8, new byte[] { 1, 2, 3, 250, 251, 252 }) : new PPM_Image(2, 1, 16, new ushort[] { 1, 2, 3, 60000, 300, 65535 });
             ppm.WriteToPath(Path.Combine(dir, "rt.ppm"));

@@ -192,7 +192,7 @@ namespace Zenrerio.SDK.Samples
                     while (true)
                     {
                         line = ReadLine(stream);
-                        if (line.Length == 0)
+                        if (line.Length == 0 && stream.Position < stream.Length)
                             continue;
                         if (!line.StartsWith("#"))  //# - is magic for comments in PGM/PPM
                             break;
@@ -263,7 +263,7 @@ namespace Zenrerio.SDK.Samples
                                     for (int y = 0; y < height; y++)
                                         for (int x = 0; x < width; x++)
                                         {
-                                            long index = x + y * width;
+                                            long index = x + (long)y * width;
                                             if (index >= bound)
                                             {
                                                 shift += 1000000000;
@@ -288,7 +288,7 @@ namespace Zenrerio.SDK.Samples
                                     for (int y = 0; y < height; y++)
                                         for (int x = 0; x < width; x++)
                                         {
-                                            long index = (x + y * width) * 2;
+                                            long index = (x + (long)y * width) * 2;
                                             if (index >= bound)
                                             {
                                                 shift += 1000000000;
@@ -331,6 +331,8 @@ namespace Zenrerio.SDK.Samples
 
         public PGM_Image Clone()
         {
+            if (pixels64 != null)
+                return new PGM_Image(width, height, bit_depth, (long[])pixels64.Clone());
             if (bit_depth <= 8)
                 return new PGM_Image(width, height, bit_depth, pixels8);
             else
@@ -551,7 +553,7 @@ namespace Zenrerio.SDK.Samples
                     while (true)
                     {
                         line = ReadLine(stream);
-                        if (line.Length == 0)
+                        if (line.Length == 0 && stream.Position < stream.Length)
                             continue;
                         if (!line.StartsWith("#"))  //# - is magic for comments in PGM/PPM
                             break;

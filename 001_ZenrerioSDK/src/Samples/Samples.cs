@@ -125,7 +125,8 @@ namespace Zenrerio.SDK.Samples
                     {
                         fixed (long* h_Surface_ptr = h_Surface)
                         {
-                            fastSamplesSavePPM(imageFileName, ((byte*)h_Surface_ptr), surfaceWidth, surfacePitch8, surfaceHeight, (int)bitsPerChannel, 1);
+                            if (fastSamplesSavePPM(imageFileName, ((byte*)h_Surface_ptr), surfaceWidth, surfacePitch8, surfaceHeight, (int)bitsPerChannel, 1) != 0)
+                                return fastStatus_t.FAST_IO_ERROR;
                         }
                     }
                     break;
@@ -133,7 +134,8 @@ namespace Zenrerio.SDK.Samples
                     {
                         fixed (long* h_Surface_ptr = h_Surface)
                         {
-                            fastSamplesSavePPM(imageFileName, ((byte*)h_Surface_ptr), surfaceWidth, surfacePitch8, surfaceHeight, (int)bitsPerChannel, 3);
+                            if (fastSamplesSavePPM(imageFileName, ((byte*)h_Surface_ptr), surfaceWidth, surfacePitch8, surfaceHeight, (int)bitsPerChannel, 3) != 0)
+                                return fastStatus_t.FAST_IO_ERROR;
                         }
                     }
                     break;
