@@ -219,6 +219,7 @@ namespace J2kViewer.NET
 			if (!is_imageInfo_destroyed)
 			{
 				Samples.fastSamplesFreeJ2kImageInfo(pImageInfo);
+				is_imageInfo_destroyed = true;
 			}
 			
 			Timer.fastGpuTimerStart(pTimer);
@@ -406,11 +407,17 @@ namespace J2kViewer.NET
 			BitmapData bd = bitmap.LockBits(new Rectangle(0, 0, report.width, report.height),
 				System.Drawing.Imaging.ImageLockMode.WriteOnly, bitmap.PixelFormat);
 			uint bitmap_pitch = SurfaceTraits.GetPitchFromSurface(surface_format, (uint)report.width);
+			fastStatus_t copy_status;
 			unsafe
 			{
-				CheckError(Adapters.fastExportToHostCopy(pAdapter, bd.Scan0.ToPointer(), (uint)report.width, bitmap_pitch, (uint)report.height, ref export_parameters), "fastExportToHostCopy");
+				copy_status = Adapters.fastExportToHostCopy(pAdapter, bd.Scan0.ToPointer(), (uint)report.width, bitmap_pitch, (uint)report.height, ref export_parameters);
 			}
 			bitmap.UnlockBits(bd);
+			if (copy_status != fastStatus_t.FAST_OK)
+			{
+				bitmap.Dispose();
+			}
+			CheckError(copy_status, "fastExportToHostCopy");
 			if (options.SurfaceFmt == fastSurfaceFormat_t.FAST_I8 && bitmap.Palette != null)
 			{
 				ColorPalette cp = bitmap.Palette;
@@ -462,21 +469,22 @@ namespace J2kViewer.NET
 			{
 				bool is_initialized;
 				CheckError(Decoder_J2k.fastDecoderJ2kIsInitialized(pDecoder, out is_initialized), "IsInitialized");
+				// An initialized decoder is kept for the next Transform, with the adapter that reads its buffer
 				if (!is_initialized)
 				{
 					CheckError(Decoder_J2k.fastDecoderJ2kDestroy(pDecoder), "fastDecoderJ2kDestroy");
+					if (!is_adapter_destroyed)
+					{
+						CheckError(Adapters.fastExportToHostDestroy(pAdapter), "fastExportToHostDestroy");
+					}
+					if (!is_imageInfo_destroyed)
+					{
+						Samples.fastSamplesFreeJ2kImageInfo(pImageInfo);
+					}
+					is_decoder_destroyed = true;
+					is_adapter_destroyed = true;
+					is_imageInfo_destroyed = true;
 				}
-				if (!is_adapter_destroyed)
-				{
-					CheckError(Adapters.fastExportToHostDestroy(pAdapter), "fastExportToHostDestroy");
-				}
-				if (!is_imageInfo_destroyed)
-				{
-					Samples.fastSamplesFreeJ2kImageInfo(pImageInfo);
-				}
-				is_decoder_destroyed = true;
-				is_adapter_destroyed = true;
-				is_imageInfo_destroyed = true;
 			}
 		}
 	}

@@ -74,6 +74,8 @@ namespace J2kViewer.NET
 				yy += tile_height;
 				ty0++;
 			}
+			g.Dispose();
+			f.Dispose();
 
 
 
@@ -107,6 +109,7 @@ namespace J2kViewer.NET
 
 				g.DrawImage(bitmap, new Rectangle(0, 0, p_width, p_height), new Rectangle(0, 0, width, height), GraphicsUnit.Pixel);
 				g.Dispose();
+				bitmap.Dispose();
 
 				return bitmap_res;
 			}

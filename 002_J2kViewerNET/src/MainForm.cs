@@ -602,6 +602,8 @@ namespace J2kViewer.NET
         {
             reset_zoom_on_update = true;
             imageBox.Zoom = 100;
+            refreshImageTimer.Stop();
+            refreshImageTimer.Start();
         }
 
         private void nearestNeighborToolStripMenuItem_Click(object sender, EventArgs e)
@@ -660,10 +662,13 @@ namespace J2kViewer.NET
             if (decoder_thread != null)
             {
                 // Wait till the decoding thread is finished. WaitCursor alone is not enough, because decoder_thread.Alive stays true until decoding is finished.
-                while ((Cursor == Cursors.WaitCursor) || (decoder_thread.IsAlive))
+                while (decoder_thread.IsAlive)
                 {
                     Thread.Sleep(10);
                 }
+                // No file has loaded yet: the first one failed to decode.
+                if (loaded_filename == null)
+                    return;
                 // Copy the structs so the dialog is filled from one snapshot of the fields.
                 Zenrerio.SDK.fastJ2kImageInfo_t info = j2k_info;
                 Zenrerio.SDK.fastDecoderJ2kReport_t r = report;

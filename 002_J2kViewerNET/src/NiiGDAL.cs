@@ -94,6 +94,7 @@ namespace J2kViewer.NET
             }
             catch (Exception exception)
             {
+                Close();
                 throw new GeopositionException(exception.Message, "GeopositionByGDAL.Open");
             }
         }
@@ -222,6 +223,7 @@ namespace J2kViewer.NET
         public void Close()
         {
             Filename = null;
+            ds?.Dispose();
             ds = null;
             ProjectionRef = null;
             DriverName = null;

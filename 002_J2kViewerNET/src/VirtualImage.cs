@@ -469,10 +469,11 @@ namespace J2kViewer.NET
             get
             {
                 long size = 0;
-                foreach (var t in tiles)
-                {
-                    size += t.MemorySize;
-                }
+                lock (this)
+                    foreach (var t in tiles)
+                    {
+                        size += t.MemorySize;
+                    }
                 return size;
             }
         }
@@ -699,7 +700,9 @@ namespace J2kViewer.NET
             var requested_on_next_refresh = new List<RequestedTileResolution>();
             var virtual_tiles = new List<TileResolution>();
             
-            // stepping through tiles to draw, coordinates are measured in result-zoomed space:
+            // stepping through tiles to draw, coordinates are measured in result-zoomed space
+            // (under the lock, as the worker thread evicts tiles from the list and disposes them):
+            lock (this)
             for (int xpos = 0; (first_tile_x - offset.X) * zoom + xpos * s_tile_width < view_size.Width * 3; xpos++)
             {
                 for (int ypos = 0; (first_tile_y - offset.Y) * zoom + ypos * s_tile_height < view_size.Height * 3; ypos++)
@@ -866,6 +869,12 @@ namespace J2kViewer.NET
                     first_tile_rel_x, first_tile_rel_y, cx - first_tile_rel_x, cy - first_tile_rel_y,
                     GraphicsUnit.Pixel, attrs);
             }
+            else
+            {
+                buffer_graph?.Dispose();
+            }
+            graph.Dispose();
+            attrs.Dispose();
             
             // start background worker if it's not running:
             if (worker == null)
@@ -932,6 +941,7 @@ namespace J2kViewer.NET
                     int ind = tiles.Count - 1;
                     if (!tiles[ind].IsEmpty)
                         disposed += tiles[ind].MemorySize;
+                    tiles[ind].Buffer?.Dispose();
                     tiles.RemoveAt(ind);
                 }
 

@@ -101,9 +101,13 @@ namespace J2kViewer.NET
                 g.Clear(Color.Transparent);
             }
 
-            using (var g = Graphics.FromImage(back_buffer))
+            // A background redraw may be drawing into back_buffer; it clears the buffer itself
+            if (!redraw_started)
             {
-                g.Clear(Color.Transparent);
+                using (var g = Graphics.FromImage(back_buffer))
+                {
+                    g.Clear(Color.Transparent);
+                }
             }
 
             first_draw = true;
@@ -137,6 +141,8 @@ namespace J2kViewer.NET
                 return;
             }
 
+            // A background redraw that is running keeps its flag
+            var background_redraw = redraw_started;
             redraw_started = true;
 
             try
@@ -145,7 +151,7 @@ namespace J2kViewer.NET
             }
             catch (InvalidOperationException)
             {
-                redraw_started = false;
+                redraw_started = background_redraw;
                 return;
             }
 
@@ -153,7 +159,7 @@ namespace J2kViewer.NET
             offset = new_offset;
             redraw_zoom = zoom;
             first_draw = false;
-            redraw_started = false;
+            redraw_started = background_redraw;
         }
 
         private async void RedrawBufferAsync(VirtualImage image, float zoom, PointF new_offset, Size view_size, InterpolationMode interpolation)
@@ -190,6 +196,12 @@ namespace J2kViewer.NET
 
                 lock (this)
                 {
+                    if (zoom != redraw_zoom)
+                    {
+                        // the buffer was redrawn at another zoom meanwhile: this result is stale
+                        redraw_started = false;
+                        return;
+                    }
                     var tmp = buffer;
                     buffer = back_buffer;
                     back_buffer = tmp;

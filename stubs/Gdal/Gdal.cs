@@ -54,7 +54,7 @@ namespace OSGeo.GDAL
         }
     }
 
-    public class Dataset
+    public class Dataset : IDisposable
     {
         [DllImport(Gdal.Library)] private static extern void GDALClose(IntPtr dataset);
         [DllImport(Gdal.Library)] private static extern IntPtr GDALGetProjectionRef(IntPtr dataset);
@@ -70,7 +70,16 @@ namespace OSGeo.GDAL
 
         ~Dataset()
         {
-            GDALClose(handle);
+            Dispose();
+        }
+
+        /// <summary> Closes the file; the finalizer does it where nobody calls this </summary>
+        public void Dispose()
+        {
+            if (handle != IntPtr.Zero)
+                GDALClose(handle);
+            handle = IntPtr.Zero;
+            GC.SuppressFinalize(this);
         }
 
         public string GetProjectionRef()

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using J2kViewer.NET;
 using Xunit;
@@ -95,6 +96,9 @@ namespace Tests
 
             var e = Assert.Throws<GeopositionException>(() => geo.Open(Data("corrupt.jp2")));
             Assert.StartsWith("Cannot get dataset from file", e.Message);
+            // a file with no coordinate system keeps nothing of the previous file's transformation
+            Assert.Throws<GeopositionException>(() => geo.Open(Data("color.jp2")));
+            Assert.Equal(string.Empty, geo.GetPositionInDecimalDegrees(10, 20));
         }
 
         [Fact]
@@ -103,12 +107,16 @@ namespace Tests
             MainForm.form = new MainForm(new string[0]); // the tile worker runs while the main form lives
             var image = new VirtualImage(1000, 800, 256, 256, 4, 1, PixelFormat.Format24bppRgb);
             var requests = new List<TilesRequestedEventArgs>();
+            var bitmaps = new List<Bitmap>();
             var received = new ManualResetEvent(false);
             image.TilesRequested += (s, e) =>
             {
                 requests.Add(e);
                 foreach (var t in e.Tiles)
-                    t.Tile.SetImage(new Bitmap(t.Tile.Width, t.Tile.Height));
+                {
+                    bitmaps.Add(new Bitmap(t.Tile.Width, t.Tile.Height));
+                    t.Tile.SetImage(bitmaps.Last());
+                }
             };
             image.RequestedTilesReceived += (s, e) => received.Set();
             int max_x, max_y;
@@ -117,6 +125,8 @@ namespace Tests
             long total = image.TotalMemorySize;
             image.MemoryLimit = total / 2;
             Assert.InRange(image.TotalMemorySize, 1, total / 2);
+            // the evicted tiles' bitmaps are disposed: a disposed bitmap throws on Width
+            Assert.Contains(bitmaps, b => { try { return b.Width < 0; } catch (ArgumentException) { return true; } });
             image.Dispose();
             MainForm.form.Dispose();
 
@@ -125,6 +135,28 @@ namespace Tests
             Assert.Equal(16, request.TileCount);
             Assert.All(request.Tiles, t => Assert.Equal(2, t.Resolution));
             Assert.Equal(new uint[] { 0, 1000, 0, 800 }, new[] { request.MinX, request.MaxX, request.MinY, request.MaxY });
+        }
+
+        [Fact]
+        public async Task BufferKeepsTheNewZoomOverAStaleBackgroundRedraw()
+        {
+            var image = new VirtualImage(4000, 1000, 256, 256, 4, 1, PixelFormat.Format24bppRgb);
+            var buffer = new VirtualImageBuffer(new Size(200, 100));
+            var redrawn = new ManualResetEvent(false);
+            buffer.BackBufferRedrawn += (s, e) => redrawn.Set();
+            var port = new Rectangle(0, 0, 200, 100);
+            await Task.Run(() => // a thread without a synchronization context, like the tile worker's
+            {
+                buffer.Draw(image, null, port.Size, port, new RectangleF(0, 0, 200, 100), 1, InterpolationMode.NearestNeighbor);
+                lock (image) // holds the background redraw inside DrawWindow
+                {
+                    buffer.Draw(image, null, port.Size, port, new RectangleF(500, 0, 200, 100), 1, InterpolationMode.NearestNeighbor);
+                    buffer.Draw(image, null, port.Size, port, new RectangleF(0, 0, 100, 50), 2, InterpolationMode.NearestNeighbor);
+                }
+            });
+            Assert.False(redrawn.WaitOne(2000));
+            Assert.Equal(PointF.Empty, buffer.Offset);
+            image.Dispose();
         }
 
         [Fact]
@@ -168,8 +200,21 @@ namespace Tests
             }
         }
 
+        private static readonly MethodInfo information = typeof(MainForm).GetMethod("informationToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+
         [Fact]
-        public void MainFormOpensAFile()
+        public void InformationNeedsAFileThatLoaded()
+        {
+            using (var form = new MainForm(new string[0]))
+            {
+                // the first file's decode has ended without loading it
+                typeof(MainForm).GetField("decoder_thread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new Thread(() => { }));
+                information.Invoke(form, new object[] { form, null });
+            }
+        }
+
+        [Fact]
+        public void MainFormOpensAFileAndDescribesIt()
         {
             MainForm.first_filename = Data("color.jp2");
             MainForm form = null;
@@ -179,6 +224,7 @@ namespace Tests
                 Application.Run(form);
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             var label = typeof(MainForm).GetField("toolStripStatusLabel1", BindingFlags.NonPublic | BindingFlags.Instance);
             string status = null;
@@ -188,11 +234,31 @@ namespace Tests
                 if (form != null && form.IsHandleCreated)
                     status = (string)form.Invoke(new Func<string>(() => ((ToolStripStatusLabel)label.GetValue(form)).Text));
             }
-            form.Invoke(new Action(form.Close));
-            thread.Join(10000);
+            // key I while the wait cursor still shows, as right after a decode
+            form.Invoke(new Action(() => form.Cursor = Cursors.WaitCursor));
+            form.BeginInvoke(new Action(() => information.Invoke(form, new object[] { form, null })));
+            ImagePropertiesForm dialog = null;
+            for (int i = 0; i < 50 && dialog == null; i++)
+            {
+                Thread.Sleep(100);
+                dialog = Application.OpenForms.OfType<ImagePropertiesForm>().FirstOrDefault();
+            }
+            Dictionary<string, string> rows = null;
+            if (dialog != null)
+            {
+                rows = (Dictionary<string, string>)dialog.Invoke(new Func<Dictionary<string, string>>(() => dialog.List.Items.Cast<ListViewItem>().ToDictionary(r => r.Text, r => r.SubItems[1].Text)));
+                dialog.Invoke(new Action(dialog.Close));
+                form.Invoke(new Action(form.Close));
+                thread.Join(10000);
+            }
             MainForm.first_filename = null;
             Assert.StartsWith("Image decoded in", status);
             Assert.Contains("size: 64x48, 3 components, bit depth 8", status);
+            Assert.NotNull(rows);
+            Assert.Equal("color.jp2", rows["File name"]);
+            Assert.Equal("64 x 48", rows["Size"]);
+            Assert.Equal("5/3 reversible", rows["Wavelet type"]);
+            Assert.Equal("32 x 32", rows["Tile size"]);
         }
     }
 }
