@@ -236,7 +236,8 @@ namespace Tests
             }
             // key I while the wait cursor still shows, as right after a decode
             form.Invoke(new Action(() => form.Cursor = Cursors.WaitCursor));
-            form.BeginInvoke(new Action(() => information.Invoke(form, new object[] { form, null })));
+            var returned = new ManualResetEvent(false);
+            form.BeginInvoke(new Action(() => { information.Invoke(form, new object[] { form, null }); returned.Set(); }));
             ImagePropertiesForm dialog = null;
             for (int i = 0; i < 50 && dialog == null; i++)
             {
@@ -248,6 +249,7 @@ namespace Tests
             {
                 rows = (Dictionary<string, string>)dialog.Invoke(new Func<Dictionary<string, string>>(() => dialog.List.Items.Cast<ListViewItem>().ToDictionary(r => r.Text, r => r.SubItems[1].Text)));
                 dialog.Invoke(new Action(dialog.Close));
+                returned.WaitOne(5000); // the modal loop has ended
                 form.Invoke(new Action(form.Close));
                 thread.Join(10000);
             }
