@@ -1,7 +1,7 @@
 /*
  * Stand-in for the GPU SDK's native libraries (draronia, zenrerio_decoder_j2k, zenrerio_samples).
  * There is no GPU here: "device" buffers are host memory and decoding is done by OpenJPEG.
- * The declarations mirror the C# ones in 001_ZenrerioSDK field for field (C# bool = 4-byte int).
+ * The declarations mirror the C# ones in Zenrerio.SDK field for field (C# bool = 4-byte int).
  */
 #ifndef STUB_H
 #define STUB_H
