@@ -49,16 +49,16 @@ namespace J2kViewer.NET
         /// Values up to 1000 are shown as whole milliseconds. Larger values are divided by 1000 and
         /// shown as seconds, so 1500 gives "1.50 s".
         /// </summary>
-        private string Time(float timeinSeconds)
+        private string Time(float milliseconds)
         {
             string result;
-            if (timeinSeconds <= 1000.0f)
+            if (milliseconds <= 1000.0f)
             {
-                result = string.Format("{0:F0} ms", timeinSeconds);
+                result = string.Format("{0:F0} ms", milliseconds);
             }
             else
             {
-                result = string.Format("{0:F2} s", timeinSeconds / 1000.0);
+                result = string.Format("{0:F2} s", milliseconds / 1000.0);
             }
             return result;
         }
@@ -156,7 +156,7 @@ namespace J2kViewer.NET
             unitsForCoordinatesToolStripMenuItem.Enabled = false;
             showCoordinateSystemToolStripMenuItem.Enabled = false;
 
-            toolStripStatusLabel1.Text = "Ready";
+            toolStripStatusLabelMessage.Text = "Ready";
             // Start with an empty list so the Next and Previous bounds checks work before any
             // folder is listed.
             jp2_files = new string[] { };
@@ -216,7 +216,7 @@ namespace J2kViewer.NET
                 return;
             }
             if (title != null) this.Text = title;
-            if (text != null) toolStripStatusLabel1.Text = text;
+            if (text != null) toolStripStatusLabelMessage.Text = text;
             // The GML menu items, the geoposition label and the unit menus are all enabled only
             // when GML text is present.
             bool gml_exists = (decoder != null && decoder.GML.Length > 0);
@@ -303,13 +303,13 @@ namespace J2kViewer.NET
                     toolStripStatusLabelGeoposition.Text = string.Empty;
                 // Left-align the main status text while coordinates are shown, and centre it
                 // otherwise.
-                toolStripStatusLabel1.TextAlign = ContentAlignment.MiddleLeft;
+                toolStripStatusLabelMessage.TextAlign = ContentAlignment.MiddleLeft;
             }
             else
             {
                 toolStripStatusLabelCoordinates.Text = string.Empty;
                 toolStripStatusLabelGeoposition.Text = string.Empty;
-                toolStripStatusLabel1.TextAlign = ContentAlignment.MiddleCenter;
+                toolStripStatusLabelMessage.TextAlign = ContentAlignment.MiddleCenter;
             }
         }
 
@@ -332,13 +332,13 @@ namespace J2kViewer.NET
             {
                 SetCursor(Cursors.WaitCursor);
                 Thread.Sleep(1); // otherwise SetCursor(Cursors.WaitCursor) won't work properly
-                float seconds;
+                float milliseconds;
                 lock (this)
                 {
-                    seconds = decoder.Predecode(filename, out j2k_info);
+                    milliseconds = decoder.Predecode(filename, out j2k_info);
                 }
                 if (decoder.Geo != null) decoder.Geo.Close();
-                SetStatus(string.Format("J2KViewer.NET - {0}", Path.GetFileName(filename)), string.Format("Image loaded and predecoded in {0}: ", Time(seconds)) + ShortImageInfo);
+                SetStatus(string.Format("J2KViewer.NET - {0}", Path.GetFileName(filename)), string.Format("Image loaded and predecoded in {0}: ", Time(milliseconds)) + ShortImageInfo);
                 // These calls are queued to the UI thread and run in the order posted. The virtual
                 // size is therefore set before the buffer is invalidated and before zoom-to-fit
                 // runs.
@@ -725,7 +725,7 @@ namespace J2kViewer.NET
             refreshImageTimer.Start();
         }
 
-        private void zoomInToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void zoomOutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             imageBox.ZoomOut();
             refreshImageTimer.Stop();
@@ -825,17 +825,17 @@ namespace J2kViewer.NET
             SetCursor(Cursors.AppStarting);
             // The first tile's resolution is used for the whole request and for the decode window.
             int resolution = e.Tiles.First().Resolution;
-            float seconds;
+            float milliseconds;
             Bitmap bitmap;
             // Each request overwrites report, so the information dialog shows the report of the
             // most recent Transform.
-            seconds = decoder.Transform((uint)resolution, e.MinX, e.MinY, e.MaxX - e.MinX, e.MaxY - e.MinY, out bitmap, out report);
+            milliseconds = decoder.Transform((uint)resolution, e.MinX, e.MinY, e.MaxX - e.MinX, e.MaxY - e.MinY, out bitmap, out report);
             // The status says "part" when the decode was below full resolution or when the window
             // was narrower or shorter than the full image.
             if (resolution < j2k_info.resolutionLevels || e.MaxX - e.MinX < j2k_info.width || e.MaxY - e.MinY < j2k_info.height)
-                SetStatus(null, string.Format("Image part decoded in {0}: ", Time(seconds)) + ShortImageInfo);
+                SetStatus(null, string.Format("Image part decoded in {0}: ", Time(milliseconds)) + ShortImageInfo);
             else
-                SetStatus(null, string.Format("Image decoded in {0}: ", Time(seconds)) + ShortImageInfo);
+                SetStatus(null, string.Format("Image decoded in {0}: ", Time(milliseconds)) + ShortImageInfo);
 
             // Rebuild the size of the requested level by halving the full size once per level
             // above it, clamped to at least 1. For example, with 8000x6000, 6 levels and

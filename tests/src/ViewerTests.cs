@@ -226,7 +226,7 @@ namespace Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
-            var label = typeof(MainForm).GetField("toolStripStatusLabel1", BindingFlags.NonPublic | BindingFlags.Instance);
+            var label = typeof(MainForm).GetField("toolStripStatusLabelMessage", BindingFlags.NonPublic | BindingFlags.Instance);
             string status = null;
             for (int i = 0; i < 300 && (status == null || !status.StartsWith("Image decoded")); i++)
             {
