@@ -111,10 +111,10 @@ namespace J2kViewer.NET
 					REQUIRE_GPU_CAPABILITY_MAJOR, REQUIRE_GPU_CAPABILITY_MINOR),
 					"fastSamplesGetGpuCapability");
 			}
-			int engineVersion;
-			CheckError(Samples.fastSamplesGetCudaDriverVersion(out engineVersion), "fastSamplesGetCudaDriverVersion");
-			maj = engineVersion / 1000;
-			min = (engineVersion % 100) / 10;
+			int driverVersion;
+			CheckError(Samples.fastSamplesGetCudaDriverVersion(out driverVersion), "fastSamplesGetCudaDriverVersion");
+			maj = driverVersion / 1000;
+			min = (driverVersion % 100) / 10;
 
 			if (maj < REQUIRE_CUDA_TOOLKIT_MAJOR ||
 				(maj == REQUIRE_CUDA_TOOLKIT_MAJOR && min < REQUIRE_CUDA_TOOLKIT_MINOR))
@@ -328,16 +328,16 @@ namespace J2kViewer.NET
 
 				CheckError(Adapters.fastExportToHostExclusiveCreate(ppAdapter, ref surface_format, pStub), "fastExportToHostExclusiveCreate");
 				pAdapter = Marshal.ReadIntPtr(ppAdapter);
-				ulong adapter_gpu_reserved_memory;
-				CheckError(Adapters.fastExportToHostGetAllocatedGpuMemorySize(pAdapter, out adapter_gpu_reserved_memory), "fastExportToHostGetAllocatedGpuMemorySize");
-				RequestedMemorySize += adapter_gpu_reserved_memory;
+				ulong gpu_reserved_memory;
+				CheckError(Adapters.fastExportToHostGetAllocatedGpuMemorySize(pAdapter, out gpu_reserved_memory), "fastExportToHostGetAllocatedGpuMemorySize");
+				RequestedMemorySize += gpu_reserved_memory;
 				is_adapter_destroyed = false;
 
-				CheckError(Decoder_J2k.fastDecoderJ2kCreate(ppDecoder, ref parameters, (uint)j2k_info.width, (uint)j2k_info.height, 1, ppDstBuffer), "fastDecoderJ2kCreate");
+				CheckError(Decoder_J2k.fastDecoderJ2kCreate(ppDecoder, ref parameters, j2k_info.width, j2k_info.height, 1, ppDstBuffer), "fastDecoderJ2kCreate");
 				pDecoder = Marshal.ReadIntPtr(ppDecoder);
 				pDstBuffer = Marshal.ReadIntPtr(ppDstBuffer);
-				CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
-				RequestedMemorySize += adapter_gpu_reserved_memory;
+				CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
+				RequestedMemorySize += gpu_reserved_memory;
 				is_decoder_destroyed = false;
 				CheckError(Adapters.fastExportToHostChangeSrcBuffer(pAdapter, pDstBuffer), "fastExportToHostChangeSrcBuffer");
 
@@ -346,7 +346,7 @@ namespace J2kViewer.NET
 			else
 			{
 				bool reallocated = false;
-				CheckError(Decoder_J2k.fastDecoderJ2kReconfigure(pDecoder, ref parameters, (uint)j2k_info.width, (uint)j2k_info.height, 1, ppDstBuffer, out reallocated), "fastDecoderJ2kReconfigure");
+				CheckError(Decoder_J2k.fastDecoderJ2kReconfigure(pDecoder, ref parameters, j2k_info.width, j2k_info.height, 1, ppDstBuffer, out reallocated), "fastDecoderJ2kReconfigure");
 				is_decoder_destroyed = false;
 
 				if (reallocated)
@@ -360,13 +360,13 @@ namespace J2kViewer.NET
 					RequestedMemorySize = 0;
 					CheckError(Adapters.fastExportToHostExclusiveCreate(ppAdapter, ref surface_format, pStub), "fastExportToHostExclusiveCreate");
 					pAdapter = Marshal.ReadIntPtr(ppAdapter);
-					ulong adapter_gpu_reserved_memory;
-					CheckError(Adapters.fastExportToHostGetAllocatedGpuMemorySize(pAdapter, out adapter_gpu_reserved_memory), "fastExportToHostGetAllocatedGpuMemorySize");
-					RequestedMemorySize += adapter_gpu_reserved_memory;
+					ulong gpu_reserved_memory;
+					CheckError(Adapters.fastExportToHostGetAllocatedGpuMemorySize(pAdapter, out gpu_reserved_memory), "fastExportToHostGetAllocatedGpuMemorySize");
+					RequestedMemorySize += gpu_reserved_memory;
 					is_adapter_destroyed = false;
 					pDstBuffer = Marshal.ReadIntPtr(ppDstBuffer);
-					CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out adapter_gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
-					RequestedMemorySize += adapter_gpu_reserved_memory;
+					CheckError(Decoder_J2k.fastDecoderJ2kGetAllocatedGpuMemorySize(pDecoder, out gpu_reserved_memory), "fastDecoderJ2kGetAllocatedGpuMemorySize");
+					RequestedMemorySize += gpu_reserved_memory;
 					is_decoder_destroyed = false;
 					CheckError(Adapters.fastExportToHostChangeSrcBuffer(pAdapter, pDstBuffer), "fastExportToHostChangeSrcBuffer");
 

@@ -26,7 +26,7 @@ namespace J2kViewer.NET
         [STAThread]
         static void Main(string[] args)
         {
-            string vp;
+            string proj_lib;
 
             for (int i = 0; i < args.Length - 1; ++i)
             {
@@ -53,8 +53,8 @@ namespace J2kViewer.NET
             // Add the event handler for handling non-UI thread exceptions to the event. 
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
 
-            vp = Environment.GetEnvironmentVariable("PROJ_LIB");
-            if (vp == null || Path.GetFullPath(vp) != Path.GetFullPath(Environment.CurrentDirectory))
+            proj_lib = Environment.GetEnvironmentVariable("PROJ_LIB");
+            if (proj_lib == null || Path.GetFullPath(proj_lib) != Path.GetFullPath(Environment.CurrentDirectory))
             {
                 Environment.SetEnvironmentVariable("PROJ_LIB", Environment.CurrentDirectory);
 
