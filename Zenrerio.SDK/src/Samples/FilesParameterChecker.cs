@@ -5,9 +5,9 @@ namespace Zenrerio.SDK.Samples
 {
     public class FilesParameterChecker
     {
-        public static bool CheckFileExtension(string fileName, string etalon)
+        public static bool CheckFileExtension(string fileName, string extension)
         {
-            return (Path.GetExtension(fileName).ToLower() == etalon);
+            return (Path.GetExtension(fileName).ToLower() == extension);
         }
         public static bool IsRaw(string fileName)
         {

@@ -186,10 +186,10 @@ namespace Zenrerio.SDK.Samples
             return true;
         }
 
-        public static bool CheckFileExtension(string fileName, string etalon)
+        public static bool CheckFileExtension(string fileName, string extension)
         {
             string ext = System.IO.Path.GetExtension(fileName).ToLower();
-            return ext == etalon;
+            return ext == extension;
         }
 
         public static fastSurfaceFormat_t GetSurfaceFormatFromExtension(string fname)
