@@ -81,8 +81,6 @@ namespace J2kViewer.NET
 
 
 
-			int p_x0 = x0; // full x0
-			int p_y0 = y0; // full y0
 			int p_width = width;
 			int p_height = height;
 
@@ -93,8 +91,6 @@ namespace J2kViewer.NET
 				if (p_width < 1) { p_width = 1; }
 				p_height /= 2;
 				if (p_height < 1) { p_height = 1; }
-				p_x0 /= 2;
-				p_y0 /= 2;
 			}
 
 			kx = width / p_width;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using OSGeo.GDAL;
 using OSGeo.OSR;
 
@@ -144,10 +143,7 @@ namespace J2kViewer.NET
 
             ct.TransformPoint(points);
 
-            StringBuilder sb = new StringBuilder();
-
-            sb.Append(points[1].ToString("F6") + ", " + points[0].ToString("F6"));
-            return sb.ToString();
+            return points[1].ToString("F6") + ", " + points[0].ToString("F6");
         }
 
         /// <summary>

@@ -907,16 +907,8 @@ namespace J2kViewer.NET
         private void DisposeEldestTiles(long memory_size)
         {
             long disposed = 0;
-            long size1 = 0;
-            long size2 = 0;
-            var old_count = tiles.Count;
             lock (this)
             {
-                foreach (var t in tiles)
-                {
-                    if (!t.IsEmpty)
-                        size1 += t.MemorySize;
-                }
                 if (ResolutionLevels > 2)
                 {
                     // update old resolutions
@@ -943,12 +935,6 @@ namespace J2kViewer.NET
                         disposed += tiles[ind].MemorySize;
                     tiles[ind].Buffer?.Dispose();
                     tiles.RemoveAt(ind);
-                }
-
-                foreach (var t in tiles)
-                {
-                    if (!t.IsEmpty)
-                        size2 += t.MemorySize;
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace Zenrerio.SDK
 
         public SurfaceTraitsArray()
         {
-            int size = Convert.ToInt32(Enum.GetValues(typeof(fastSurfaceFormat_t)).Cast<int>().Max()) + 1;
+            int size = Enum.GetValues(typeof(fastSurfaceFormat_t)).Cast<int>().Max() + 1;
             _array = new SurfaceTraitsElement[size];
         }
 
